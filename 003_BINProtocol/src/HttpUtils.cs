@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Net;
+
+namespace BINProtocol
+{
+    public class HttpUtils
+    {
+        public class JsonRequest
+        {
+            public string userName;
+            public string userPass;
+            public string deviceId;
+            public string deviceType;
+            public string deviceSubType;
+            public string binaryType;
+            public string binaryVersion;
+        }
+
+        public class JsonResponse
+        {
+            public string deviceId;
+            public string deviceType;
+            public string deviceSubType;
+            public string binaryType;
+            public string binaryVersion;
+            public byte[] binaryData;
+            public string message;
+        }
+
+
+        public static JsonResponse getSelnotixFile(string server, JsonRequest requestObj)
+        {
+            JsonResponse responseObj = null;
+
+            try
+            {
+
+                //Https protocol version
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+
+                //Create request
+                var request = WebRequest.Create(server) as HttpWebRequest;
+                request.ProtocolVersion = HttpVersion.Version11;
+                request.ContentType = "application/json";
+                request.Method = "POST";
+                request.Timeout = 3000;
+                request.ReadWriteTimeout = 2000;
+                request.ServicePoint.Expect100Continue = false;
+                var requestStream = new StreamWriter(request.GetRequestStream());
+                string data = bluidRequestJsonString(requestObj);
+                requestStream.Write(data);
+                requestStream.Flush();
+                var response = request.GetResponse() as HttpWebResponse;
+
+                //Read response
+                var ResponseStream = new StreamReader(response.GetResponseStream());
+                string jsonString = ResponseStream.ReadToEnd();
+
+
+                //Respons result
+                responseObj = handleResponseJsonString(jsonString);
+                responseObj.message = null;
+                return responseObj;
+            }
+            catch (WebException e)
+            {
+                responseObj = new JsonResponse();
+                try
+                {
+                    string jsonString = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
+                    responseObj.message = jsonString;
+                }
+                catch
+                {
+                    responseObj.message = e.Message;
+                }
+                return responseObj;
+            }
+            catch (Exception e)
+            {
+                responseObj = new JsonResponse();
+                responseObj.message = e.Message;
+                return responseObj;
+            }
+        }
+
+        static JsonResponse handleResponseJsonString(string jsonObj)
+        {
+            JsonResponse respObj = new JsonResponse();
+            
+            string result = myJSONGetValue(jsonObj, "\"DEVICE_ID\":\"");
+            respObj.deviceId = result;
+            result = myJSONGetValue(jsonObj, "\"DEVICE_TYPE\":\"");
+            respObj.deviceType = result;
+            result = myJSONGetValue(jsonObj, "\"DEVICE_SUBTYPE\":\"");
+            respObj.deviceSubType= result;            
+            result = myJSONGetValue(jsonObj, "\"BINARY_TYPE\":\"");
+            respObj.binaryType = result;            
+            result = myJSONGetValue(jsonObj, "\"BINARY_VERSION\":\"");
+            respObj.binaryVersion = result;
+            result = myJSONGetValue(jsonObj, "\"BINARY_DATA\":\"");            
+            byte[] data = Convert.FromBase64String(result);
+            respObj.binaryData = data;
+
+            return respObj;
+        }
+
+        static string bluidRequestJsonString(JsonRequest rObj)
+        {            
+            string json  =                 
+                "{" +
+                    "\"USER_NAME\":\"" + rObj.userName + "\"," +
+                    "\"USER_PASS\":\"" + rObj.userPass + "\"," +
+                    "\"DEVICE_ID\":\"" + rObj.deviceId + "\"," +
+                    "\"DEVICE_TYPE\":\"" + rObj.deviceType + "\"," +
+                    "\"DEVICE_SUBTYPE\":\"" + rObj.deviceSubType + "\"," +
+                    "\"BINARY_TYPE\":\"" + rObj.binaryType + "\"," +
+                    "\"BINARY_VERSION\":\"" + rObj.binaryVersion + "\"," +
+                    "\"BINARY_DATA\":\"\"" +
+                "}";
+            return json;
+        }
+
+        static string myJSONGetValue(string jsonAll, string jsonVar)
+        {
+            int cStart;
+            int cEnd;
+            int cLen;
+            string sStr;
+
+            cStart = jsonAll.IndexOf(jsonVar);
+
+            if (cStart < 1) return "";
+            else
+            {
+                cStart += jsonVar.Length;
+                cEnd = jsonAll.IndexOf("\"", cStart);
+                if (cEnd < 1) return "";
+                else
+                {
+                    cLen = cEnd - cStart;
+                    sStr = jsonAll.Substring(cStart, cLen);
+                    return sStr;
+                }
+            }
+        }
+
+    }
+}
