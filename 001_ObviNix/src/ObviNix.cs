@@ -33,6 +33,19 @@ namespace ObviNix
         public string version { get; internal set; }
     }
 
+    /// <summary>
+    /// The address both searchers send their query to: the environment variable
+    /// OBVINIX_FINDER_ADDRESS when it is set, else the broadcast address.
+    /// </summary>
+    internal static class FinderSettings
+    {
+        internal static IPAddress QueryAddress()
+        {
+            string address = Environment.GetEnvironmentVariable("OBVINIX_FINDER_ADDRESS");
+            return string.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address);
+        }
+    }
+
     public class FinderProtocol_
     {
         /// <summary>
@@ -105,7 +118,7 @@ namespace ObviNix
 
             try
             {
-                IPEndPoint sendEp = new IPEndPoint(IPAddress.Broadcast, FINDER_PORT);
+                IPEndPoint sendEp = new IPEndPoint(FinderSettings.QueryAddress(), FINDER_PORT);
                 NetworkInterface[] ifs = NetworkInterface.GetAllNetworkInterfaces();
 
                 Socket[] sockets = new Socket[5];   // Max 5 interfaces
@@ -453,7 +466,7 @@ namespace ObviNix
         private void workerThread(object obj)
         {
             IPEndPoint localEp = (IPEndPoint)obj;
-            IPEndPoint sendEp = new IPEndPoint(IPAddress.Broadcast, FINDER_PORT);
+            IPEndPoint sendEp = new IPEndPoint(FinderSettings.QueryAddress(), FINDER_PORT);
 
             string[] paramList = { "id", "type", "subtype", "name", "ip", "mac", "version" };
             string[] searchResult = new string[paramList.Length];

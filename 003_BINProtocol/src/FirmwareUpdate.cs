@@ -121,7 +121,7 @@ namespace BINProtocol
                     while (fLen != 0)
                     {
                         uint len = (1024 < fLen) ? 1024 : fLen;
-                        data[0] = (byte)InnerCommandsE.ISP_WRITE_FLASH;
+                        data[0] = (byte)DeviceCmd.FLASH_WRITE;
                         CopyUtils.uint32ToBytes(data, 1, fAddr);
                         CopyUtils.uint32ToBytes(data, 5, len);
                         CopyUtils.bytesToBytes(data, 9, fBinary, (int)offset, (int)len);
@@ -129,7 +129,7 @@ namespace BINProtocol
                         rBytes = command(data, (int)len + 9);
 
 
-                        if (rBytes != 2 || data[0] != (byte)InnerCommandsE.ISP_WRITE_FLASH)
+                        if (rBytes != 2 || data[0] != (byte)DeviceCmd.FLASH_WRITE)
                         {
                             outputData.success = false;
                             outputData.error = "Write flash frame error";
@@ -163,7 +163,7 @@ namespace BINProtocol
                     CryptUtils cUtils = new CryptUtils();
                     byte[] aFBinary = cUtils.MD5Hash(fBinary);
 
-                    data[0] = (byte)InnerCommandsE.ISP_CHECK_FLASH;
+                    data[0] = (byte)DeviceCmd.FLASH_MD5;
 
 
                     CopyUtils.uint32ToBytes(data, 1, inputData.fileResult.binaryData[k].address); //data[1]
@@ -174,7 +174,7 @@ namespace BINProtocol
                     rBytes = command(data, 25);
 
 
-                    if (rBytes != 2 || data[0] != (byte)InnerCommandsE.ISP_CHECK_FLASH)
+                    if (rBytes != 2 || data[0] != (byte)DeviceCmd.FLASH_MD5)
                     {
                         outputData.success = false;
                         outputData.error = "Flash check frame error";

@@ -2,9 +2,13 @@ namespace BINProtocol
 {
     public class InterfaceControl
     {
+        /* Status reply: [REQUIRE_STATUS, OK, device mode, Wi-Fi RSSI, 0, 0] */
+        internal const int STATUS_LENGTH = 6;
+
         /* Device commands supported */
         internal enum DeviceCmd
         {
+            REQUIRE_STATUS = 0x00,
             GET_SYS_INFO = 0x01,
             GET_DEV_CONF = 0x02,
             SET_DEV_CONF = 0x03,

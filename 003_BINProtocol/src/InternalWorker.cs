@@ -256,7 +256,7 @@ namespace BINProtocol
         string internalStatus()
         {
             byte[] data = new byte[20];
-            data[0] = (byte)InnerCommandsE.REQUIRE_STATUS;
+            data[0] = (byte)DeviceCmd.REQUIRE_STATUS;
             int rBytes = 0;
 
             byte[] aData = cryptUtils.RC4Encrypt(data, 1);
@@ -276,7 +276,7 @@ namespace BINProtocol
                 rBytes = dData.Length;
 
 
-                if (data[0] == (byte)CommandResultE.SUCCESS && data[1] == (byte)ErrorListE.SUCCESS && rBytes == 6) //BinaryProtocol.STATUS_LENGTH
+                if (data[0] == (byte)DeviceCmd.REQUIRE_STATUS && data[1] == (byte)CmdError.OK && rBytes == STATUS_LENGTH)
                 {
                     //Response
                     /* offset | description                       | size(B)
@@ -287,7 +287,7 @@ namespace BINProtocol
                      * 4        // NULL                            | 1
                      * 5        // NULL                            | 1
                      */
-                    if (rBytes == (int)CommandLenghtsE.STATUS_LENGTH)
+                    if (rBytes == STATUS_LENGTH)
                     {
                         InterfaceProtocol.StatusData status = new InterfaceProtocol.StatusData();
                         status.deviceMode = (DeviceMode)data[2];
