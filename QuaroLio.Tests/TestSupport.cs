@@ -22,6 +22,35 @@ namespace QuaroLio.Tests
         }
     }
 
+    /// <summary>The stand-in of stubs/, started once for the whole run with stubs/standin.txt.</summary>
+    static class Devices
+    {
+        public const int FIRMWARE_PORT = 18089;
+        public static readonly string FirmwareFolder = Path.Combine(Path.GetTempPath(), "standin-firmware-" + Guid.NewGuid());
+        static DeviceStandIn.StandIn standIn;
+
+        public static DeviceStandIn.StandIn StandIn
+        {
+            get
+            {
+                if (standIn == null)
+                {
+                    string dir = Path.GetDirectoryName(typeof(Devices).Assembly.Location);
+                    while (!File.Exists(Path.Combine(dir, "stubs", "standin.txt")))
+                        dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(FirmwareFolder);
+                    standIn = DeviceStandIn.StandIn.Start(Path.Combine(dir, "stubs", "standin.txt"), FIRMWARE_PORT, FirmwareFolder);
+                }
+                return standIn;
+            }
+        }
+
+        public static DeviceStandIn.Device ByIp(string ip)
+        {
+            return StandIn.Devices.Single(d => d.ip == ip);
+        }
+    }
+
     static class Ui
     {
         /// <summary>Pumps the message loop until the condition holds or the time is up.</summary>
@@ -36,6 +65,46 @@ namespace QuaroLio.Tests
                 System.Threading.Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Runs open, which shows a modal T; use gets the dialog once it is up, and the dialog is
+        /// closed after it unless use closed it.
+        /// </summary>
+        public static void WithDialog<T>(Action open, Action<T> use) where T : Form
+        {
+            Exception failure = null;
+            bool done = false;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                if (f == null || done)
+                    return;
+                done = true;
+                timer.Stop();
+                try { use(f); } catch (Exception ex) { failure = ex; }
+                if (!f.IsDisposed && f.Visible)
+                    f.Close();
+            };
+            timer.Start();
+            open();
+            timer.Stop();
+            if (failure != null)
+                throw failure;
+            Assert.True(done, typeof(T).Name + " was not shown");
+        }
+
+        /// <summary>Calls a form's private event handler, as the control's event would.</summary>
+        public static void Raise(object form, string handler, EventArgs e)
+        {
+            form.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { form, e });
+        }
+
+        public static DataGridViewCellMouseEventArgs RowMouse(int row, MouseButtons button, int clicks)
+        {
+            return new DataGridViewCellMouseEventArgs(0, row, 1, 1, new MouseEventArgs(button, clicks, 1, 1, 0));
         }
 
         public static T Find<T>(Control parent, string name) where T : Control
