@@ -196,20 +196,20 @@ namespace BINProtocol
                 } else if(buflen == 22) {
                     outputData.sysinfotype = SysInfoType.SYS_INFO_TYPE_STM32F0;
                     outputData.stm32F0SysInfo = new STM32F0SysInfo();
-                    outputData.stm32F0SysInfo.device_mode = (byte)(buf[0] & 0x0F);
-                    outputData.stm32F0SysInfo.reason_reset = (byte)((buf[0] & 0x0F) >> 4);
+                    outputData.stm32F0SysInfo.device_mode = (byte)(buf[2] & 0x0F);
+                    outputData.stm32F0SysInfo.reason_reset = (byte)((buf[2] & 0xF0) >> 4);
 
-                    outputData.stm32F0SysInfo.software_rst_cnt = buf[1];
-                    outputData.stm32F0SysInfo.wwatchdog_rst_cnt = buf[2];
-                    outputData.stm32F0SysInfo.iwatchdog_rst_cnt = buf[3];
-                    outputData.stm32F0SysInfo.lowporpdr_rst_cnt = buf[4];
+                    outputData.stm32F0SysInfo.software_rst_cnt = buf[3];
+                    outputData.stm32F0SysInfo.wwatchdog_rst_cnt = buf[4];
+                    outputData.stm32F0SysInfo.iwatchdog_rst_cnt = buf[5];
+                    outputData.stm32F0SysInfo.lowporpdr_rst_cnt = buf[6];
 
-                    outputData.stm32F0SysInfo.general_status_1 = buf[5];
-                    outputData.stm32F0SysInfo.general_status_2 = buf[6];
-                    outputData.stm32F0SysInfo.exception_number = buf[7];
+                    outputData.stm32F0SysInfo.general_status_1 = buf[7];
+                    outputData.stm32F0SysInfo.general_status_2 = buf[8];
+                    outputData.stm32F0SysInfo.exception_number = buf[9];
 
-                    outputData.stm32F0SysInfo.stack_addr = CopyUtils.bytesToUint32(buf, 8);
-                    outputData.stm32F0SysInfo.exec_addr = CopyUtils.bytesToUint32(buf, 12);
+                    outputData.stm32F0SysInfo.stack_addr = CopyUtils.bytesToUint32(buf, 10);
+                    outputData.stm32F0SysInfo.exec_addr = CopyUtils.bytesToUint32(buf, 14);
 
                     return outputData;
                 }
