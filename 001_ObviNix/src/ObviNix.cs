@@ -271,8 +271,9 @@ namespace ObviNix
                         }
                         catch (SocketException ex)
                         {
-                            // Ignorar excessão de timeout
-                            if (ex.SocketErrorCode != SocketError.TimedOut)
+                            // Ignorar excessão de timeout (Mono on Linux reports it as WouldBlock,
+                            // mono/mono#20381)
+                            if (ex.SocketErrorCode != SocketError.TimedOut && ex.SocketErrorCode != SocketError.WouldBlock)
                             {
                                 // Any socket error other than a timeout aborts the whole search
                                 // with a null result and saves the message for onFail.
@@ -568,8 +569,9 @@ namespace ObviNix
                     }
                     catch(SocketException ex)
                     {
-                        // Ignorar excessão de timeout
-                        if (ex.SocketErrorCode != SocketError.TimedOut)
+                        // Ignorar excessão de timeout (Mono on Linux reports it as WouldBlock,
+                        // mono/mono#20381)
+                        if (ex.SocketErrorCode != SocketError.TimedOut && ex.SocketErrorCode != SocketError.WouldBlock)
                         {
                             return;
                         }

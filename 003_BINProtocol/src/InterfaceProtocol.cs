@@ -68,6 +68,7 @@ namespace BINProtocol
 
         public void SetConnectionCallback(OnConnect onConnect, OnReconnect onReconnect, OnStatus onStatus, OnDisconnect onDisconnect, OnFail onFail)
         {
+            internalWorker.SetConnectionCallback(onConnect, onReconnect, onStatus, onDisconnect, onFail);
         }
         public bool Run(GetSystemInfo getSystemInfo)
         {

@@ -107,6 +107,15 @@ namespace BINProtocol
             }
         }
 
+        internal void SetConnectionCallback(InterfaceProtocol.OnConnect onConnect, InterfaceProtocol.OnReconnect onReconnect, InterfaceProtocol.OnStatus onStatus, InterfaceProtocol.OnDisconnect onDisconnect, InterfaceProtocol.OnFail onFail)
+        {
+            this.onConnect = onConnect;
+            this.onReconnect = onReconnect;
+            this.onStatus = onStatus;
+            this.onDisconnect = onDisconnect;
+            this.onFail = onFail;
+        }
+
         internal void Disconnect()
         {
             lock (syncLock)
