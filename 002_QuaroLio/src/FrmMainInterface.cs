@@ -13,7 +13,6 @@ namespace QuaroLio
         private string password;
         private string deviceType;
         private bool identify;
-        private int configType;
 
         /// <summary>
         /// Control screen for a device found by the search; connects on the default port.
@@ -68,7 +67,7 @@ namespace QuaroLio
                         identify = false;
                         run(protocol.Run(new GetFinderInfo(
                             (info) => showDevice(info.id, info.type, info.subtype, info.name, info.mac, info.version),
-                            (error) => showMessage(error, Color.Red))));
+                            showError)));
                     }
                 },
                 (error) =>
@@ -77,7 +76,7 @@ namespace QuaroLio
                     if (error != null)
                         showMessage(error, Color.Red);
                 },
-                (error) => showMessage(error, Color.Red));
+                showError);
         }
 
         private void FrmMainInterface_FormClosing(object sender, FormClosingEventArgs e)
@@ -94,7 +93,7 @@ namespace QuaroLio
                         (object)data.stm32F0SysInfo ?? data.stm32F4SysInfo;
                     showMessage("Informações do sistema (" + data.sysinfotype + ")", Color.Green);
                 },
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         private void btnReadConfig_Click(object sender, EventArgs e)
@@ -107,7 +106,6 @@ namespace QuaroLio
                     if (data.devconftype == GetDeviceConfigs.DeviceConfigsType.DEV_CONF_TYPE_WIFI)
                     {
                         GetDeviceConfigs.DeviceConfigsWifi w = data.deviceConfigsWifi;
-                        configType = 1;
                         pgData.SelectedObject = new SetDeviceConfigs.InputDataWifi
                         {
                             hostName = w.hostName, wifiSSID = w.wifiSSID, wifiPass = w.wifiPass, wifiChn = w.wifiChn,
@@ -118,7 +116,6 @@ namespace QuaroLio
                     else
                     {
                         GetDeviceConfigs.DeviceConfigsEth eth = data.deviceConfigsEth;
-                        configType = 2;
                         pgData.SelectedObject = new SetDeviceConfigs.InputDataEth
                         {
                             net_dhcp_en = eth.net_dhcp_en, net_dns_fix = eth.net_dns_fix, net_ip = eth.net_ip,
@@ -128,13 +125,12 @@ namespace QuaroLio
                     }
                     showMessage("Configuração lida", Color.Green);
                 },
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         private void btnWriteConfig_Click(object sender, EventArgs e)
         {
             SetDeviceConfigs.InputData input = new SetDeviceConfigs.InputData();
-            input.type = configType;
             input.inputDataWifi = pgData.SelectedObject as SetDeviceConfigs.InputDataWifi;
             input.inputDataEth = pgData.SelectedObject as SetDeviceConfigs.InputDataEth;
             if (input.inputDataWifi == null && input.inputDataEth == null)
@@ -142,16 +138,17 @@ namespace QuaroLio
                 showMessage("Leia a configuração antes de gravar", Color.Red);
                 return;
             }
+            input.type = input.inputDataWifi != null ? 1 : 2;
             run(protocol.Run(new SetDeviceConfigs(input,
                 () => showMessage("Configuração gravada", Color.Green),
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         private void btnReset_Click(object sender, EventArgs e)
         {
             run(protocol.Run(new ResetDefaultConfigs(
                 () => showMessage("Configuração padrão restaurada", Color.Green),
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         private void btnRestart_Click(object sender, EventArgs e)
@@ -160,7 +157,7 @@ namespace QuaroLio
             input.deviceMode = (InterfaceControl.DeviceMode)Enum.Parse(typeof(InterfaceControl.DeviceMode), (string)cbMode.SelectedItem);
             run(protocol.Run(new RestartDeviceMode(input,
                 () => showMessage("Reiniciando em modo " + input.deviceMode, Color.Green),
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         private void btnFirmware_Click(object sender, EventArgs e)
@@ -191,7 +188,7 @@ namespace QuaroLio
                     pbFirmware.Value = Math.Max(0, Math.Min(100, progress.percent));
                     lblProgress.Text = "Binário " + progress.writingNum + " de " + progress.binariesNum + ": " + progress.percent + "%";
                 },
-                (error) => showMessage(error, Color.Red))));
+                showError)));
         }
 
         /// <summary>Run returns false when the device is not connected or the work list is full.</summary>
@@ -205,6 +202,11 @@ namespace QuaroLio
         {
             lblConnection.ForeColor = color;
             lblConnection.Text = text;
+        }
+
+        private void showError(string error)
+        {
+            showMessage(error, Color.Red);
         }
 
         private void showMessage(string text, Color color)
