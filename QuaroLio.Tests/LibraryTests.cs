@@ -57,6 +57,21 @@ namespace QuaroLio.Tests
             Assert.Equal(new[] { 0x0u, 0x7000u }, result.binaryData.Select(b => b.address));
             Assert.Equal(second.Value, result.binaryData[1].binary);
             Assert.Equal(BinaryUtils.FileError.INVALID_TYPE, BinaryUtils.getBinariesNew(response.binaryData, "JE05C").fileError);
+
+            // An account whose name and password hold a quote and a backslash.
+            var standIn = Devices.StandIn;
+            string user = standIn.user, password = standIn.userPass;
+            standIn.user = "o\"brien";
+            standIn.userPass = "c:\\senha";
+            try
+            {
+                Assert.Null(Download("o\"brien", "c:\\senha", "2.0.0").message);
+            }
+            finally
+            {
+                standIn.user = user;
+                standIn.userPass = password;
+            }
         }
 
         [Fact]
@@ -81,7 +96,7 @@ namespace QuaroLio.Tests
         }
 
         [Fact]
-        public void OldFormatFileGivesItsBinariesAndRejectsBadChecksumOrMagic()
+        public void OldFormatFileGivesItsBinariesAndRejectsAnotherDeviceTypeBadChecksumOrMagic()
         {
             var first = FirmwareFile.Binary(0x08000000, 600, 41);
             var second = FirmwareFile.Binary(0x08004000, 33, 42);
@@ -92,6 +107,7 @@ namespace QuaroLio.Tests
             Assert.Equal(new[] { 0x08000000u, 0x08004000u }, result.binaryData.Select(b => b.address));
             Assert.Equal(first.Value, result.binaryData[0].binary);
             Assert.Equal(second.Value, result.binaryData[1].binary);
+            Assert.Equal(BinaryUtils.FileError.INVALID_TYPE, BinaryUtils.getBinariesOld(FirmwareFile.Save(file), 0x4321).fileError);
 
             byte[] badXor = (byte[])file.Clone();
             badXor[100] ^= 0x40;

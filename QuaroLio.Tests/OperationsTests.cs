@@ -211,7 +211,14 @@ namespace QuaroLio.Tests
             using (var main = Open("127.0.0.1", "DEFAULT_DEVICE_PASSWORD"))
             {
                 var progress = new List<string>();
-                Assert.Equal("Firmware atualizado", Update(main, FirmwareFile.New("JE03A", first, second), progress.Add));
+                // A system info asked during the flash waits for it and does not take its place.
+                Assert.Equal("Firmware atualizado", Update(main, FirmwareFile.New("JE03A", first, second), text =>
+                {
+                    if (progress.Count == 0)
+                        Ui.Find<Button>(main, "btnSysInfo").PerformClick();
+                    progress.Add(text);
+                }));
+                Assert.True(Ui.Wait(() => Shown(main) is GetSystemInfo.Esp8266SysInfo), Message(main));
                 Assert.Contains("Binário 1 de 2: 100%", progress);
                 Assert.Equal("Binário 2 de 2: 100%", progress.Last());
                 Assert.Equal(100, Ui.Find<ProgressBar>(main, "pbFirmware").Value);

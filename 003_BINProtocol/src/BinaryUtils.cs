@@ -50,6 +50,11 @@ namespace BINProtocol
                 }
                 UInt16 fileDeviceType;
                 fileDeviceType = CopyUtils.bytesToUint16(buf, 1);
+                if (fileDeviceType != deviceType)
+                {
+                    fileResult.fileError = FileError.INVALID_TYPE;
+                    return fileResult;
+                }
                 byte numBinaries = buf[3];
                 if (numBinaries <= 0)
                 {
@@ -241,6 +246,8 @@ namespace BINProtocol
                     return fileResult;
                 }
             }
+            catch (System.IO.IOException) { return fileResult; }   /* the file could not be opened or read: OPEN_FILE */
+            catch (UnauthorizedAccessException) { return fileResult; }
             catch { }
             fileResult.fileError = FileError.INVALID_FILE;
             return fileResult;

@@ -12,7 +12,7 @@ namespace BINProtocol
         public static void stringToBytes(byte[] result, int position, string value, int length)
         {
             int i = 0;
-            for (; i < value.Length; i++) { result[i + position] = (byte)(value[i] & 0xFF); }
+            for (; i < value.Length && i < length; i++) { result[i + position] = (byte)(value[i] & 0xFF); }
             for (; i < length; i++) { result[i + position] = 0; }
         }
         public static void stringToBytes(byte[] result, int position, string value)

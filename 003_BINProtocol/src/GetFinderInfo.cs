@@ -123,9 +123,9 @@ namespace BINProtocol
                         if (jsonf[0].Equals(fields[f]))
                         {
                             corresp[f] = jsonf[1];
+                            hits++;
                         }
                     }
-                    hits++;
                 }
                 outputData.id = corresp[0];
                 outputData.type = corresp[1];

@@ -47,15 +47,19 @@ namespace BINProtocol
                 request.Timeout = 3000;
                 request.ReadWriteTimeout = 2000;
                 request.ServicePoint.Expect100Continue = false;
-                var requestStream = new StreamWriter(request.GetRequestStream());
-                string data = bluidRequestJsonString(requestObj);
-                requestStream.Write(data);
-                requestStream.Flush();
-                var response = request.GetResponse() as HttpWebResponse;
-
-                //Read response
-                var ResponseStream = new StreamReader(response.GetResponseStream());
-                string jsonString = ResponseStream.ReadToEnd();
+                using (var requestStream = new StreamWriter(request.GetRequestStream()))
+                {
+                    string data = bluidRequestJsonString(requestObj);
+                    requestStream.Write(data);
+                    requestStream.Flush();
+                }
+                string jsonString;
+                using (var response = request.GetResponse() as HttpWebResponse)
+                {
+                    //Read response
+                    var ResponseStream = new StreamReader(response.GetResponseStream());
+                    jsonString = ResponseStream.ReadToEnd();
+                }
 
 
                 //Respons result
@@ -68,8 +72,11 @@ namespace BINProtocol
                 responseObj = new JsonResponse();
                 try
                 {
-                    string jsonString = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
-                    responseObj.message = jsonString;
+                    using (e.Response)
+                    {
+                        string jsonString = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
+                        responseObj.message = jsonString;
+                    }
                 }
                 catch
                 {
@@ -110,16 +117,21 @@ namespace BINProtocol
         {            
             string json  =                 
                 "{" +
-                    "\"USER_NAME\":\"" + rObj.userName + "\"," +
-                    "\"USER_PASS\":\"" + rObj.userPass + "\"," +
-                    "\"DEVICE_ID\":\"" + rObj.deviceId + "\"," +
-                    "\"DEVICE_TYPE\":\"" + rObj.deviceType + "\"," +
-                    "\"DEVICE_SUBTYPE\":\"" + rObj.deviceSubType + "\"," +
-                    "\"BINARY_TYPE\":\"" + rObj.binaryType + "\"," +
-                    "\"BINARY_VERSION\":\"" + rObj.binaryVersion + "\"," +
+                    "\"USER_NAME\":\"" + jsonEscape(rObj.userName) + "\"," +
+                    "\"USER_PASS\":\"" + jsonEscape(rObj.userPass) + "\"," +
+                    "\"DEVICE_ID\":\"" + jsonEscape(rObj.deviceId) + "\"," +
+                    "\"DEVICE_TYPE\":\"" + jsonEscape(rObj.deviceType) + "\"," +
+                    "\"DEVICE_SUBTYPE\":\"" + jsonEscape(rObj.deviceSubType) + "\"," +
+                    "\"BINARY_TYPE\":\"" + jsonEscape(rObj.binaryType) + "\"," +
+                    "\"BINARY_VERSION\":\"" + jsonEscape(rObj.binaryVersion) + "\"," +
                     "\"BINARY_DATA\":\"\"" +
                 "}";
             return json;
+        }
+
+        static string jsonEscape(string value)
+        {
+            return value == null ? "" : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         static string myJSONGetValue(string jsonAll, string jsonVar)

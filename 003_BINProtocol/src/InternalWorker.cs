@@ -89,13 +89,13 @@ namespace BINProtocol
 
                 this.authentication = auth;
 
-                if (bgWorker.IsBusy)
-                    return true;
-
                 lock (syncLock)
                 {                        
                     reconnect = true;
                 }
+
+                if (bgWorker.IsBusy)
+                    return true;
 
                 bgWorker.RunWorkerAsync();
                 return true;
@@ -396,6 +396,7 @@ namespace BINProtocol
                         lock (syncLock)
                         {
                             workList[currentWork].ID = 0;
+                            workList[currentWork].work = null;
                         }
                     }
                     break;
@@ -410,6 +411,7 @@ namespace BINProtocol
                         lock (syncLock)
                         {
                             workList[currentWork].ID = 0;
+                            workList[currentWork].work = null;
                         }
                     }
                     break;
@@ -456,6 +458,7 @@ namespace BINProtocol
                 lock (syncLock)
                 {
                     workList[i].ID = 0;
+                    workList[i].work = null;
                 }
             }
             currentWork = 0;
@@ -467,7 +470,7 @@ namespace BINProtocol
             {
                 lock (syncLock)
                 {
-                    if (workList[i].ID == 0)
+                    if (workList[i].ID == 0 && workList[i].work == null) // a running work keeps its slot until completed
                     {
                         workList[i].ID = workID;
                         workList[i].work = work;

@@ -18,8 +18,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web.Script.Serialization;
 
 namespace DeviceStandIn
 {
@@ -73,7 +73,7 @@ namespace DeviceStandIn
         public const int FINDER_PORT = 3994;
 
         public List<Device> Devices = new List<Device>();
-        string user = "", userPass = "";
+        public string user = "", userPass = "";
         string firmwareFolder;
 
         public static void Main(string[] args)
@@ -306,7 +306,10 @@ namespace DeviceStandIn
         void Firmware(HttpListenerContext context)
         {
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            Func<string, string> value = key => Regex.Match(body, "\"" + key + "\":\"([^\"]*)\"").Groups[1].Value;
+            Dictionary<string, object> fields;
+            try { fields = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(body) ?? new Dictionary<string, object>(); }
+            catch (ArgumentException) { fields = new Dictionary<string, object>(); }    // not JSON: no user, so refused
+            Func<string, string> value = key => fields.TryGetValue(key, out object v) && v is string text ? text : "";
             string type = value("DEVICE_TYPE"), binaryType = value("BINARY_TYPE"), binaryVersion = value("BINARY_VERSION");
             string file = Path.Combine(firmwareFolder, type + "_" + binaryType + "_" + binaryVersion + ".bin");
 
