@@ -1,5 +1,6 @@
 using BINProtocol;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -83,6 +84,30 @@ namespace QuaroLio.Tests
                     device.name = before;
                 }
             }
+        }
+
+        [Fact]
+        public void OneFinderSearchingAgainListsWhatAnswersThatSearch()
+        {
+            var device = Devices.ByIp("127.0.0.3");
+            var finder = new ObviNix.FinderProtocol();
+            List<ObviNix.FinderDevice> first = null, second = null;
+            Assert.True(finder.searchDevices(d => first = d, e => { }));
+            Assert.True(Ui.Wait(() => first != null));
+            string before = device.name;
+            device.name = "Deposito novo";
+            try
+            {
+                Assert.True(finder.searchDevices(d => second = d, e => { }));
+                Assert.True(Ui.Wait(() => second != null));
+            }
+            finally
+            {
+                device.name = before;
+            }
+            Assert.Equal(3, second.Count);
+            Assert.Equal("Deposito novo", second.Single(d => d.ip == "127.0.0.3").name);
+            Assert.Equal(before, first.Single(d => d.ip == "127.0.0.3").name);
         }
 
         [Fact]

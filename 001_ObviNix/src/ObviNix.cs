@@ -115,14 +115,13 @@ namespace ObviNix
         private void bgDoWork(object sender, DoWorkEventArgs e)
         {
             List<FinderDevice> deviceList = new List<FinderDevice>();
+            Socket[] sockets = new Socket[5];   // Max 5 interfaces
+            int socketsCount = 0;
 
             try
             {
                 IPEndPoint sendEp = new IPEndPoint(FinderSettings.QueryAddress(), FINDER_PORT);
                 NetworkInterface[] ifs = NetworkInterface.GetAllNetworkInterfaces();
-
-                Socket[] sockets = new Socket[5];   // Max 5 interfaces
-                int socketsCount = 0;
 
                 for (int n = 0; n < ifs.Length; n++)
                 {
@@ -211,9 +210,12 @@ namespace ObviNix
                                 if (!sSplit[0].Equals("BTFND=OK"))
                                     continue;
 
-                                // Counts every line with exactly one '=', whether or not its key
-                                // is known, and stops after seven. A line whose value holds a
-                                // second '=' splits into three parts and is skipped.
+                                // Clear Results: each reply starts from blank values.
+                                for (int k = 0; k < searchResult.Length; k++) searchResult[k] = "";
+
+                                // Counts the lines with exactly one '=' and a known key, and stops
+                                // after seven. A line whose value holds a second '=' splits into
+                                // three parts and is skipped.
                                 UInt32 valuesParsed = 0;
                                 for (int idx = 1; idx < sSplit.Length; idx++)
                                 {
@@ -228,9 +230,9 @@ namespace ObviNix
                                         if (recvParam[0].Equals(paramList[j]))
                                         {
                                             searchResult[j] = recvParam[1];
+                                            valuesParsed++;
                                         }
                                     }
-                                    valuesParsed++;
                                 }
 
                                 // Insert this device in list
@@ -260,12 +262,7 @@ namespace ObviNix
                                     fDevice.mac = searchResult[5];
                                     fDevice.version = searchResult[6];
 
-                                    // searchResult is then reset to empty strings, so the next
-                                    // reply starts from blank values.
                                     deviceList.Add(fDevice);
-
-                                    // Clear Results
-                                    for (int k = 0; k < searchResult.Length; k++) searchResult[k] = "";
                                 }
                             }
                         }
@@ -293,12 +290,6 @@ namespace ObviNix
                     }
                 }
 
-                // The sockets are closed only after all five rounds have finished.
-                for (int n = 0; n < socketsCount; n++)
-                {
-                    sockets[n].Close();
-                    sockets[n].Dispose();
-                }
             }
             catch (Exception ex)
             {
@@ -307,6 +298,15 @@ namespace ObviNix
                 e.Result = null;
                 errorString = ex.Message;
                 return;
+            }
+            finally
+            {
+                // The bound sockets are closed however the search ends.
+                for (int n = 0; n < socketsCount; n++)
+                {
+                    sockets[n].Close();
+                    sockets[n].Dispose();
+                }
             }
             // Set even when the list is empty, so a search that finds nothing still goes to
             // onSuccess.
@@ -345,10 +345,12 @@ namespace ObviNix
         private OnFail onFail;
 
         /// <summary>
-        /// Shared by every worker thread of a search; adds to it go through syncLock.
+        /// Shared by every worker thread of a search; reads and adds go through syncLock. Each
+        /// search starts a new list.
         /// </summary>
         private List<FinderDevice> deviceList = new List<FinderDevice>();
         private string errorString = "";
+        private int failedBinds = 0;
         private bool isWorking = false;
 
         /// <summary>
@@ -361,6 +363,8 @@ namespace ObviNix
             {
                 this.onSuccess = onSuccess;
                 this.onFail = onFail;
+                deviceList = new List<FinderDevice>();
+                failedBinds = 0;
 
                 BackgroundWorker bgWorker = new BackgroundWorker();
                 bgWorker.WorkerReportsProgress = false;
@@ -438,7 +442,8 @@ namespace ObviNix
                 for (int n = 0; n < activeInterfacesList.Count; n++)
                     threadList[n].Join();
 
-                evnt.Result = deviceList;
+                // When no address could be bound, the search fails with the last bind error.
+                evnt.Result = failedBinds < activeInterfacesList.Count ? deviceList : null;
             }
             else
             {
@@ -483,8 +488,8 @@ namespace ObviNix
                 // for about 6 × 500 ms = 3 s.
                 bindSocket.ReceiveTimeout = 500;
 
-                // If the bind fails, the outer catch ends the thread quietly and this address adds
-                // no devices.
+                // If the bind fails, the outer catch counts it and this address adds no devices;
+                // the search fails only when every address failed.
                 bindSocket.Bind(localEp);
 
                 for (int c = 0; c < 6; c ++)
@@ -513,6 +518,9 @@ namespace ObviNix
                             if (!sSplit[0].Equals("BTFND=OK"))
                                 continue;
 
+                            // Clear Results: each reply starts from blank values.
+                            for(int k = 0; k < searchResult.Length; k ++) searchResult[k] = "";
+
                             UInt32 valuesParsed = 0;
                             for (int idx = 1; idx < sSplit.Length; idx ++)
                             {
@@ -527,43 +535,43 @@ namespace ObviNix
                                     if (recvParam[0].Equals(paramList[j]))
                                     {
                                         searchResult[j] = recvParam[1];
+                                        valuesParsed++;
                                     }
                                 }
-                                valuesParsed++;
                             }
 
                             // Insert this device in list
-                            bool idAlreadyFound = false;
-                            // Matches on id and type, as in FinderProtocol_, so duplicates found
-                            // by other threads or in later rounds are skipped.
-                            for (int devIdx = 0; devIdx < deviceList.Count; devIdx++)
+                            // The check and the add share the lock, because several threads may
+                            // read and add to the same list at the same time.
+                            lock (syncLock)
                             {
-                                FinderDevice f = deviceList[devIdx];
-                                if (f.id.Equals(searchResult[0]) && f.type.Equals(searchResult[1]))
+                                bool idAlreadyFound = false;
+                                // Matches on id and type, as in FinderProtocol_, so duplicates found
+                                // by other threads or in later rounds are skipped.
+                                for (int devIdx = 0; devIdx < deviceList.Count; devIdx++)
                                 {
-                                    idAlreadyFound = true;
-                                    break;
+                                    FinderDevice f = deviceList[devIdx];
+                                    if (f.id.Equals(searchResult[0]) && f.type.Equals(searchResult[1]))
+                                    {
+                                        idAlreadyFound = true;
+                                        break;
+                                    }
                                 }
-                            }
 
-                            if (!idAlreadyFound)
-                            {
-                                FinderDevice fDevice = new FinderDevice();
+                                if (!idAlreadyFound)
+                                {
+                                    FinderDevice fDevice = new FinderDevice();
 
-                                fDevice.id          = searchResult[0];
-                                fDevice.type        = searchResult[1];
-                                fDevice.subtype     = searchResult[2];
-                                fDevice.name        = searchResult[3];
-                                fDevice.ip          = searchResult[4];
-                                fDevice.mac         = searchResult[5];
-                                fDevice.version     = searchResult[6];
+                                    fDevice.id          = searchResult[0];
+                                    fDevice.type        = searchResult[1];
+                                    fDevice.subtype     = searchResult[2];
+                                    fDevice.name        = searchResult[3];
+                                    fDevice.ip          = searchResult[4];
+                                    fDevice.mac         = searchResult[5];
+                                    fDevice.version     = searchResult[6];
 
-                                // The lock is needed because several threads may add devices to
-                                // the same list at the same time.
-                                lock (syncLock) { deviceList.Add(fDevice); }
-
-                                // Clear Results
-                                for(int k = 0; k < searchResult.Length; k ++) searchResult[k] = "";
+                                    deviceList.Add(fDevice);
+                                }
                             }
                         }
                     }
@@ -573,20 +581,23 @@ namespace ObviNix
                         // mono/mono#20381)
                         if (ex.SocketErrorCode != SocketError.TimedOut && ex.SocketErrorCode != SocketError.WouldBlock)
                         {
-                            return;
+                            break;
                         }
                     }
                     catch
                     {
-                        return;
+                        break;
                     }
                 }
 
-                // The socket is released only after all six rounds.
+                // The socket is released after the six rounds, or after the error that ended them.
                 bindSocket.Close();
                 bindSocket.Dispose();
             }
-            catch {}
+            catch (Exception ex)
+            {
+                lock (syncLock) { errorString = ex.Message; failedBinds++; }
+            }
         }
     }
 }
