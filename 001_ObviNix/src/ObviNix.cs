@@ -289,7 +289,6 @@ namespace ObviNix
                         }
                     }
                 }
-
             }
             catch (Exception ex)
             {

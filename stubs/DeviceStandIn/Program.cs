@@ -63,7 +63,7 @@ namespace DeviceStandIn
 
         void Put(int offset, string value, int length)
         {
-            CopyUtils.stringToBytes(configBlock, offset, value.Length > length ? value.Substring(0, length) : value, length);
+            CopyUtils.stringToBytes(configBlock, offset, value, length);
         }
     }
 
