@@ -1,5 +1,5 @@
 /*
- * Example of 001_ObviNix: searches the network with FinderProtocol_ and prints each device found.
+ * Example of ObviNix: searches the network with FinderProtocol_ and prints each device found.
  * The query goes to OBVINIX_FINDER_ADDRESS when it is set, else to the broadcast address.
  */
 using ObviNix;

@@ -1,5 +1,5 @@
 /*
- * Example of 003_BINProtocol: connects to a device, reads its identity with GetFinderInfo,
+ * Example of BINProtocol: connects to a device, reads its identity with GetFinderInfo,
  * downloads its firmware from a firmware server, parses it with BinaryUtils.getBinariesNew and
  * flashes it with FirmwareUpdate, printing the progress and the result.
  *
