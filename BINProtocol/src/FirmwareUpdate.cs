@@ -136,7 +136,7 @@ namespace BINProtocol
                             return outputData;
 
                         }
-                        if (data[1] != (byte)0)
+                        if (data[1] != (byte)CmdError.OK)
                         {
                             outputData.success = false;
                             outputData.error = "Write flash error [" + data[1] + "]";
@@ -181,7 +181,7 @@ namespace BINProtocol
                         return outputData;
 
                     }
-                    if (data[1] != (byte)0)
+                    if (data[1] != (byte)CmdError.OK)
                     {
                         outputData.success = false;
                         outputData.error = "Flash check error [" + data[1] + "]";

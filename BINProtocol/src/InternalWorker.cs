@@ -305,9 +305,9 @@ namespace BINProtocol
                         bgWorker.ReportProgress(REPORT_STATUS, status);
                     }
                 }
-                else if (data[0] == 0 && data[1] != 0 && rBytes == 2)
+                else if (data[0] == (byte)DeviceCmd.REQUIRE_STATUS && data[1] != (byte)CmdError.OK && rBytes == 2)
                 {
-                    if (data[1] == 1)
+                    if (data[1] == (byte)CmdError.OCCUPIED)
                         return "Dispositivo ocupado no momento";                    
                     else 
                         throw new Exception("Internal status error");

@@ -66,17 +66,17 @@ namespace BINProtocol
 
                 outputData = new OutputData();
 
-                dataTx[0] = 0x04;
+                dataTx[0] = (byte)InterfaceControl.DeviceCmd.RST_DEV_CONF;
 
                 rxLen = command(dataTx, 1);
-                if ((rxLen != 2) || (dataTx[0] != 0x04))
+                if ((rxLen != 2) || (dataTx[0] != (byte)InterfaceControl.DeviceCmd.RST_DEV_CONF))
                 {
                     outputData.success = false;
                     outputData.error = "Protocol frame invalid";
                     return outputData;
                 }
 
-                if (dataTx[1] != 0)
+                if (dataTx[1] != (byte)InterfaceControl.CmdError.OK)
                 {
                     outputData.success = false;
                     outputData.error = "Internal error [" + dataTx[1].ToString() + "]";

@@ -75,11 +75,11 @@ namespace BINProtocol
                 outputData = new OutputData();
 
                 if (inputData.deviceMode == InterfaceControl.DeviceMode.UPDATER)
-                    dataTx[0] = 0xe1;
+                    dataTx[0] = (byte)InterfaceControl.DeviceCmd.UPDATER_MODE;
                 else if (inputData.deviceMode == InterfaceControl.DeviceMode.APP)
-                    dataTx[0] = 0xe2;
+                    dataTx[0] = (byte)InterfaceControl.DeviceCmd.APP_MODE;
                 else if (inputData.deviceMode == InterfaceControl.DeviceMode.CONFIG)
-                    dataTx[0] = 0xe3;
+                    dataTx[0] = (byte)InterfaceControl.DeviceCmd.CONFIG_MODE;
 
                 command(dataTx, 1);
 

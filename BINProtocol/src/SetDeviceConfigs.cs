@@ -109,9 +109,9 @@ namespace BINProtocol
 
                 outputData = new OutputData();
 
-                dataTx[0] = 0x03;
+                dataTx[0] = (byte)InterfaceControl.DeviceCmd.SET_DEV_CONF;
 
-                if (inputData.type == 1)
+                if (inputData.type == (int)GetDeviceConfigs.DeviceConfigsType.DEV_CONF_TYPE_WIFI)
                 {
                     CopyUtils.uint32ToBytes(dataTx, 1, 268);
                     CopyUtils.stringToBytes(dataTx, 5, inputData.inputDataWifi.hostName, 32);
@@ -132,7 +132,7 @@ namespace BINProtocol
                     rxLen = command(dataTx, 273);
                 }
 
-                if (inputData.type == 2)
+                if (inputData.type == (int)GetDeviceConfigs.DeviceConfigsType.DEV_CONF_TYPE_ETH)
                 {
                     CopyUtils.uint32ToBytes(dataTx, 1, 128);
                     dataTx[5] = inputData.inputDataEth.net_dhcp_en;
@@ -144,17 +144,17 @@ namespace BINProtocol
                     CopyUtils.stringToBytes(dataTx, 73, inputData.inputDataEth.prot_auth, 36);
                     CopyUtils.stringToBytes(dataTx, 109, inputData.inputDataEth.host_name, 24);
 
-                    rxLen = command(dataTx, (133));
+                    rxLen = command(dataTx, 133);
                 }
 
-                if ((rxLen != 2) || (dataTx[0] != 0x03))
+                if ((rxLen != 2) || (dataTx[0] != (byte)InterfaceControl.DeviceCmd.SET_DEV_CONF))
                 {
                     outputData.success = false;
                     outputData.error = "Protocol frame invalid";
                     return outputData;
                 }
 
-                if (dataTx[1] != 0)
+                if (dataTx[1] != (byte)InterfaceControl.CmdError.OK)
                 {
                     outputData.success = false;
                     outputData.error = "Internal error [" + dataTx[1].ToString() + "]";

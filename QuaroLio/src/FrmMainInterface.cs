@@ -138,7 +138,8 @@ namespace QuaroLio
                 showMessage("Leia a configuração antes de gravar", Color.Red);
                 return;
             }
-            input.type = input.inputDataWifi != null ? 1 : 2;
+            input.type = (int)(input.inputDataWifi != null ? GetDeviceConfigs.DeviceConfigsType.DEV_CONF_TYPE_WIFI :
+                GetDeviceConfigs.DeviceConfigsType.DEV_CONF_TYPE_ETH);
             run(protocol.Run(new SetDeviceConfigs(input,
                 () => showMessage("Configuração gravada", Color.Green),
                 showError)));
