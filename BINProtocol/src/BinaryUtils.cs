@@ -34,7 +34,6 @@ namespace BINProtocol
                 System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 if (!fs.CanRead)
                     return fileResult;
-                UInt32 fileSize = (UInt32)fs.Length;
                 byte[] buf = new byte[fs.Length];
                 for (int i = 0; i < fs.Length; i++)
                     buf[i] = (byte)fs.ReadByte();
@@ -48,8 +47,7 @@ namespace BINProtocol
                     fileResult.fileError = FileError.INVALID_FILE;
                     return fileResult;
                 }
-                UInt16 fileDeviceType;
-                fileDeviceType = CopyUtils.bytesToUint16(buf, 1);
+                UInt16 fileDeviceType = CopyUtils.bytesToUint16(buf, 1);
                 if (fileDeviceType != deviceType)
                 {
                     fileResult.fileError = FileError.INVALID_TYPE;
@@ -179,7 +177,6 @@ namespace BINProtocol
             try
             {
                 System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                UInt32 fileSize = (UInt32)fs.Length;
                 byte[] buf = new byte[fs.Length];
                 for (int i = 0; i < fs.Length; i++)
                     buf[i] = (byte)fs.ReadByte();

@@ -77,7 +77,7 @@ namespace BINProtocol
                     s_box[ii] = s_box[index2];
                     s_box[index2] = temp;
 
-                    if (++index1 >= (Byte)key_data.Length) index1 = 0x00;
+                    if (++index1 >= key_data.Length) index1 = 0x00;
                 }
 
                 index1 = 0x00;

@@ -148,12 +148,8 @@ namespace BINProtocol
                         fLen -= len;
                         offset += len;
 
-                        float f1 = (float)fAddr;
-                        float f2 = (float)inputData.fileResult.binaryData[k].address;
-                        float f3 = (float)inputData.fileResult.binaryData[k].binary.Length;
-                        float f4 = ((f1 - f2) / f3 * 100);
-
-                        progressData.percent = (int)f4;
+                        progressData.percent = (int)(((float)fAddr - inputData.fileResult.binaryData[k].address) /
+                            inputData.fileResult.binaryData[k].binary.Length * 100);
                         
                         progress(progressData);
                     }

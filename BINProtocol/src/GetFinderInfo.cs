@@ -65,7 +65,7 @@ namespace BINProtocol
                 int dataLen = 0;
 
                 buf[0] = (byte)InterfaceControl.DeviceCmd.GET_FINDER_INFO;
-                i = (int)command(buf, 1);
+                i = command(buf, 1);
 
                 if(i > 6 || buf[0] != (byte)InterfaceControl.DeviceCmd.GET_FINDER_INFO)
                 {

@@ -137,7 +137,7 @@ namespace BINProtocol
                 outputData = new OutputData();
 
                 buf[0] = (byte)InterfaceControl.DeviceCmd.GET_SYS_INFO;
-                int buflen = (int)command(buf, 1);
+                int buflen = command(buf, 1);
                 
                 if(buf[0] != (byte)InterfaceControl.DeviceCmd.GET_SYS_INFO)
                 {

@@ -96,19 +96,12 @@ namespace BINProtocol
         {
             JsonResponse respObj = new JsonResponse();
             
-            string result = myJSONGetValue(jsonObj, "\"DEVICE_ID\":\"");
-            respObj.deviceId = result;
-            result = myJSONGetValue(jsonObj, "\"DEVICE_TYPE\":\"");
-            respObj.deviceType = result;
-            result = myJSONGetValue(jsonObj, "\"DEVICE_SUBTYPE\":\"");
-            respObj.deviceSubType= result;            
-            result = myJSONGetValue(jsonObj, "\"BINARY_TYPE\":\"");
-            respObj.binaryType = result;            
-            result = myJSONGetValue(jsonObj, "\"BINARY_VERSION\":\"");
-            respObj.binaryVersion = result;
-            result = myJSONGetValue(jsonObj, "\"BINARY_DATA\":\"");            
-            byte[] data = Convert.FromBase64String(result);
-            respObj.binaryData = data;
+            respObj.deviceId = myJSONGetValue(jsonObj, "\"DEVICE_ID\":\"");
+            respObj.deviceType = myJSONGetValue(jsonObj, "\"DEVICE_TYPE\":\"");
+            respObj.deviceSubType = myJSONGetValue(jsonObj, "\"DEVICE_SUBTYPE\":\"");
+            respObj.binaryType = myJSONGetValue(jsonObj, "\"BINARY_TYPE\":\"");
+            respObj.binaryVersion = myJSONGetValue(jsonObj, "\"BINARY_VERSION\":\"");
+            respObj.binaryData = Convert.FromBase64String(myJSONGetValue(jsonObj, "\"BINARY_DATA\":\""));
 
             return respObj;
         }

@@ -6,7 +6,7 @@ namespace BINProtocol
 {
     public class InterfaceProtocol
     {
-        public const int DEFAULT_PORT = 0xF9A;
+        public const int DEFAULT_PORT = 3994;
 
         const int GETSYSTEMINFO = 1;
         const int GETDEVICECONFIGS = 2;
