@@ -61,16 +61,16 @@ namespace BINProtocol
                 byte[] buf = new byte[256];
                 outputData = new OutputData();
 
-                int i;
+                int buflen;
                 int dataLen = 0;
 
                 buf[0] = (byte)InterfaceControl.DeviceCmd.GET_FINDER_INFO;
-                i = command(buf, 1);
+                buflen = command(buf, 1);
 
-                if(i > 6 || buf[0] != (byte)InterfaceControl.DeviceCmd.GET_FINDER_INFO)
+                if(buflen > 6 || buf[0] != (byte)InterfaceControl.DeviceCmd.GET_FINDER_INFO)
                 {
                     dataLen = (int)CopyUtils.bytesToUint32(buf, 2);
-                    if(i - 6 != dataLen)
+                    if(buflen - 6 != dataLen)
                     {
                         outputData.success = false;
                         outputData.error = "Protocol frame invalid";
@@ -86,8 +86,8 @@ namespace BINProtocol
                     return outputData;
                 }
 
-                string jsonresp = System.Text.Encoding.UTF8.GetString(buf, 6, dataLen);
-                string[] entries = jsonresp.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                string reply = System.Text.Encoding.UTF8.GetString(buf, 6, dataLen);
+                string[] entries = reply.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 if(entries.Length < 2)
                 {
                     outputData.success = false;
@@ -113,16 +113,16 @@ namespace BINProtocol
                     {
                         break;
                     }
-                    string[] jsonf = entries[j].Split(new char[] { '=' });
-                    if(jsonf.Length != 2)
+                    string[] keyValue = entries[j].Split(new char[] { '=' });
+                    if(keyValue.Length != 2)
                     {
                         continue;
                     }
                     for(int f=0; f < fields.Length; f++)
                     {
-                        if (jsonf[0].Equals(fields[f]))
+                        if (keyValue[0].Equals(fields[f]))
                         {
-                            corresp[f] = jsonf[1];
+                            corresp[f] = keyValue[1];
                             hits++;
                         }
                     }

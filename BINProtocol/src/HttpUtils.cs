@@ -49,7 +49,7 @@ namespace BINProtocol
                 request.ServicePoint.Expect100Continue = false;
                 using (var requestStream = new StreamWriter(request.GetRequestStream()))
                 {
-                    string data = bluidRequestJsonString(requestObj);
+                    string data = buildRequestJsonString(requestObj);
                     requestStream.Write(data);
                     requestStream.Flush();
                 }
@@ -106,7 +106,7 @@ namespace BINProtocol
             return respObj;
         }
 
-        static string bluidRequestJsonString(JsonRequest rObj)
+        static string buildRequestJsonString(JsonRequest rObj)
         {            
             string json  =                 
                 "{" +

@@ -150,11 +150,11 @@ namespace ObviNix
                             // the reply loop for a socket ends.
                             sockets[socketsCount].ReceiveTimeout = 200;
 
-                            IPEndPoint espEp = new IPEndPoint(ip.Address, FINDER_PORT);
+                            IPEndPoint localEp = new IPEndPoint(ip.Address, FINDER_PORT);
                             // Binding to the interface address on the query port ties sends and
                             // receives on this socket to that local address; if the bind fails,
                             // the outer catch ends the whole search.
-                            sockets[socketsCount].Bind(espEp);
+                            sockets[socketsCount].Bind(localEp);
                             socketsCount++;
 
                             // The check here and the one after the foreach stop both loops once
@@ -337,7 +337,7 @@ namespace ObviNix
         public delegate void OnFail(string error);
 
         //********************
-        // PRIVATE VARIAVLES
+        // PRIVATE VARIABLES
         //********************
         private object syncLock = new object();
         private OnSuccess onSuccess;
